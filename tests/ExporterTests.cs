@@ -87,6 +87,16 @@ namespace IntraVUE_plant_layout_exporter
             return (T)form.Controls.Find(name, false).Single();
         }
 
+        // Lets the window run until the export that a click started has ended.
+        private static void WaitForExport(Form form)
+        {
+            for (int tries = 0; !Field<Button>(form, "CreateVisioFileBtn").Enabled && tries < 500; tries++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
         // A copy of the stand-in whose workspace answers with the given backgroundURL entry.
         private string VariantStandIn(string backgroundEntry)
         {
@@ -115,6 +125,7 @@ namespace IntraVUE_plant_layout_exporter
             {
                 Assert.Equal(outFolder + "plant.vsd", RunProgram(server.Host, outFolder, "plant.vsd").Trim());
             }
+            Assert.Equal(0, Microsoft.Office.Interop.Visio.InvisibleApp.Running);
             string[] drawing = File.ReadAllLines(outFolder + "plant.vsd");
             Assert.Matches("^page AutoSize=False PageWidth=10.99[0-9]* in PageHeight=8.49[0-9]* in", drawing[0]);
             Assert.Matches("^1 image .* Width==GUARD\\(ThePage!PageWidth\\)", drawing[1]);
@@ -146,6 +157,7 @@ namespace IntraVUE_plant_layout_exporter
                 Assert.Throws<WorkspaceNotInitializedException>(() => RunProgram(server.Host, outFolder, "none.vsd"));
             }
             Assert.False(File.Exists(outFolder + "none.vsd"));
+            Assert.Equal(0, Microsoft.Office.Interop.Visio.InvisibleApp.Running);
             Directory.Delete(outFolder + "server", true);
             using (var server = new StandIn(VariantStandIn("\"backgroundURL\": \"\",")))
             {
@@ -184,11 +196,18 @@ namespace IntraVUE_plant_layout_exporter
                 Field<TextBox>(form, "pathTB").Text = outFolder;
                 Field<TextBox>(form, "fileTB").Text = "window.vsd";
                 Field<Button>(form, "CreateVisioFileBtn").PerformClick();
+                // the export runs beside the window, which shows that it is busy
+                Assert.False(Field<Button>(form, "CreateVisioFileBtn").Enabled);
                 Assert.Equal("Processing...", Field<Label>(form, "ExportMessageLbl").Text);
+                form.Close();
+                Assert.True(form.Visible);
+                WaitForExport(form);
+                Assert.Equal("Export complete.", Field<Label>(form, "ExportMessageLbl").Text);
                 Assert.Contains("text=\"Operator HMI\"", File.ReadAllText(outFolder + "window.vsd"));
 
                 Field<TextBox>(form, "urlTB").Text = "";
                 Field<Button>(form, "CreateVisioFileBtn").PerformClick();
+                WaitForExport(form);
                 Assert.Equal("Export failed, please try again.", Field<Label>(form, "ExportMessageLbl").Text);
             }
         }

@@ -93,6 +93,10 @@ namespace IntraVUE_plant_layout_exporter
                 visioProcess.ActiveDocument.Close();
                 throw ex;
             } 
+            finally
+            {
+                visioProcess.Quit();
+            }
 
         }
 

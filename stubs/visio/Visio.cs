@@ -19,8 +19,21 @@ namespace Microsoft.Office.Interop.Visio
 
     public class InvisibleApp
     {
+        // How many applications are started and not quit: each would be a Visio process left running.
+        public static int Running { get; private set; }
+
+        public InvisibleApp()
+        {
+            Running++;
+        }
+
         public Documents Documents { get; } = new Documents();
         public Document ActiveDocument { get { return Documents.Active; } }
+
+        public void Quit()
+        {
+            Running--;
+        }
     }
 
     public class InvisibleAppClass : InvisibleApp

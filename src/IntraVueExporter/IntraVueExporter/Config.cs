@@ -27,6 +27,7 @@ namespace IntraVUE_plant_layout_exporter
         public static string settingsLocation = getProjectFolder() + "settings.settings";
         public static string processingInfo = "Processing...";
         public static string exportFailed = "Export failed, please try again.";
+        public static string exportSucceeded = "Export complete.";
 
         public static double paperRatio = 0.0033304843304843;
         public static float unitConverter = 0.00066808105f;

@@ -109,6 +109,7 @@ namespace IntraVUE_plant_layout_exporter
             this.Name = "MainForm";
             this.Text = "IntraVUE plant layout exporter";
             this.Load += new System.EventHandler(this.MainForm_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
             this.ResumeLayout(false);
             this.PerformLayout();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Web.Script.Serialization;
 using IntraVUE_plant_layout_exporter.Properties;
@@ -18,19 +19,23 @@ namespace IntraVUE_plant_layout_exporter
 
 
 
-        private void CreateVisioFileBtn_Click(object sender, EventArgs e)
+        private async void CreateVisioFileBtn_Click(object sender, EventArgs e)
         {
             this.ExportMessageLbl.Text = Config.processingInfo;
+            this.CreateVisioFileBtn.Enabled = false;
+            string url = urlTB.Text, path = pathTB.Text, file = fileTB.Text;
 
             try
             {
-                var visio = new VisioBuilder(urlTB.Text, pathTB.Text, fileTB.Text);
+                var visio = await Task.Run(() => new VisioBuilder(url, path, file));
+                this.ExportMessageLbl.Text = Config.exportSucceeded;
             }
             catch (Exception err)
             {
                 this.ExportMessageLbl.Text = Config.exportFailed;
                 Console.WriteLine(err);
             }
+            this.CreateVisioFileBtn.Enabled = true;
 
         }
 
@@ -58,6 +63,12 @@ namespace IntraVUE_plant_layout_exporter
             this.urlTB.Text = Settings.Default.urlString;
             this.pathTB.Text = Settings.Default.outFilePath;
             this.fileTB.Text = Settings.Default.fileName;
+        }
+
+        // An export runs beside the window: the window stays until it has ended.
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            e.Cancel = !this.CreateVisioFileBtn.Enabled;
         }
 
         private void ExportMessageLbl_Click(object sender, EventArgs e)
