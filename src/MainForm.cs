@@ -27,7 +27,7 @@ namespace IntraVUE_plant_layout_exporter
 
             try
             {
-                var visio = await Task.Run(() => new VisioBuilder(url, path, file));
+                await Task.Run(() => new VisioBuilder(url, path, file));
                 this.ExportMessageLbl.Text = Config.exportSucceeded;
             }
             catch (Exception err)

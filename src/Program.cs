@@ -175,7 +175,7 @@ namespace IntraVUE_plant_layout_exporter
                 var ServerLocation = args[0];
                 var FileDestination = args[1];
                 var FileName = args[2];
-                var visio = new VisioBuilder(ServerLocation, FileDestination, FileName);
+                new VisioBuilder(ServerLocation, FileDestination, FileName);
             }
             //Finally, the UI
             else if (args.Length == 0)

@@ -36,7 +36,6 @@ namespace IntraVUE_plant_layout_exporter
                  sJson = webClient.DownloadString(urlAddress);
             }
             JavaScriptSerializer js = new JavaScriptSerializer();
-            oRootObject = new Rootobject();
             oRootObject = js.Deserialize<Rootobject>(sJson);
         }
 
@@ -151,13 +150,13 @@ namespace IntraVUE_plant_layout_exporter
         private float getVisioCordX(float intraVUECord)
         {
             intraVUECord -= float.Parse(oRootObject.workspace.x);
-            return (intraVUECord) * Config.unitConverter + 0.5f * float.Parse(oRootObject.workspace.width) * (float)Config.paperRatio;
+            return intraVUECord * Config.unitConverter + 0.5f * float.Parse(oRootObject.workspace.width) * (float)Config.paperRatio;
         }
 
         private float getVisioCordY(float intraVUECord)
         {
             intraVUECord -= float.Parse(oRootObject.workspace.y);
-            return ((-intraVUECord * Config.unitConverter + 0.5f * float.Parse(oRootObject.workspace.height) * (float)Config.paperRatio));
+            return -intraVUECord * Config.unitConverter + 0.5f * float.Parse(oRootObject.workspace.height) * (float)Config.paperRatio;
         }
 
         private void drawContainers()
@@ -180,7 +179,7 @@ namespace IntraVUE_plant_layout_exporter
                 selection.Select(containerShape, (short)Microsoft.Office.Interop.Visio.VisSelectArgs.visSelect);
                 if (selection.Count > 0)
                 {
-                    Microsoft.Office.Interop.Visio.Shape image = selection.Group();
+                    selection.Group();
                 }
                 containerShape.SendToBack();
             }
@@ -214,10 +213,9 @@ namespace IntraVUE_plant_layout_exporter
             connectedShapes.Add(rootShape);
 
             // draws rest nodes
-            ActionNode act = this.drawNode;
             foreach (Child node in parentNodes)
             {
-                travNodes(node, act);
+                travNodes(node, drawNode);
             }
         }
 
@@ -365,8 +363,7 @@ namespace IntraVUE_plant_layout_exporter
                 circleShape.Cells["PinY"].FormulaU = $"{ getShapeFloatVal(circleShape, "PinY") + getShapeFloatVal(imgShape, "Height") / 2}";
                 groupShapes.Select(imgShape, (short)Microsoft.Office.Interop.Visio.VisSelectArgs.visSelect);
                 groupShapes.Select(circleShape, (short)Microsoft.Office.Interop.Visio.VisSelectArgs.visSelect);
-                Microsoft.Office.Interop.Visio.Shape group = groupShapes.Group();
-                return group;
+                return groupShapes.Group();
             }
             return circleShape;
         }
